@@ -12,7 +12,7 @@ namespace EltaNia
         #region MEMBER VARIABLES
         public static bool CheckForInternetConnection()
         {
-            string host = @"www.google.com";
+            string host = System.Configuration.ConfigurationManager.AppSettings["PingHost"];
             bool result = false;
             Ping p = new Ping();
             Console.WriteLine("@Pinging");

@@ -87,7 +87,7 @@ namespace EltaNia
                         double.TryParse(versionObj.Result[0].Version, out serverVersion);
                         if (serverVersion > currentVersionNo)
                         {
-                            string fileAddress = @"C:\Users\sample.user\Desktop\Bradatro.zip";
+                            string fileAddress = System.Configuration.ConfigurationManager.AppSettings["UpdateFile"];
                             string fileDirectory = Application.StartupPath;
                             string fileName = "\\TestFile.zip";
                             Console.WriteLine(fileDirectory);

@@ -16,7 +16,7 @@ namespace EltaNia.Services
         // version.php
         public static Models.Version GetVersion()
         {
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(string.Format("https://updates.example/version.php"));
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["VersionUrl"]);
             httpWebRequest.Method = "GET";
             string jsonResponse;
             using (Stream stream = httpWebRequest.GetResponse().GetResponseStream())
