@@ -18,7 +18,7 @@ namespace EltaNia
     {
         #region MEMBER VARIABLES
 
-        public static double currentVersionNo;
+        public static System.Version currentVersionNo;
 
         public bool isUpdate = false;
         string fileAddress = @"C:\Users\sample.user\Desktop\Bradatro.zip";
@@ -44,6 +44,7 @@ namespace EltaNia
         }
         public void readCurrentVersion()
         {
+            currentVersionNo = null;
             try
             {
                 string jsonResponse;
@@ -59,14 +60,14 @@ namespace EltaNia
                 }
                 else
                 {
-                    double.TryParse(versionObj.Result[0].Version, out currentVersionNo);
-                    Console.WriteLine("Current Version from file =" + versionObj.Result[0].Version.ToString()+currentVersionNo.ToString());
+                    System.Version.TryParse(versionObj.Result[0].Version, out currentVersionNo);
+                    Console.WriteLine("Current Version from file =" + versionObj.Result[0].Version.ToString()+currentVersionNo);
                 }
 
             }
             catch (Exception e)
             {
-                
+                Console.WriteLine(e.Message);
             }
         }
         public void runUpdate()
@@ -83,9 +84,9 @@ namespace EltaNia
                     }
                     else
                     {
-                        double serverVersion = 0;
-                        double.TryParse(versionObj.Result[0].Version, out serverVersion);
-                        if (serverVersion > currentVersionNo)
+                        System.Version serverVersion;
+                        System.Version.TryParse(versionObj.Result[0].Version, out serverVersion);
+                        if (currentVersionNo != null && serverVersion > currentVersionNo)
                         {
                             string fileAddress = System.Configuration.ConfigurationManager.AppSettings["UpdateFile"];
                             string fileDirectory = Application.StartupPath;
@@ -118,7 +119,7 @@ namespace EltaNia
                         }
                         else
                         {
-                            Console.WriteLine(serverVersion.ToString() + currentVersionNo.ToString());
+                            Console.WriteLine(serverVersion + "" + currentVersionNo);
                         }
                     }
 

@@ -16,8 +16,9 @@ namespace EltaNia.Tests
     {
         const string Published = "{\"error\":false,\"result\":[{\"id\":\"7\",\"date\":\"2026-12-01T00:00:00+00:00\",\"version\":\"2.0\"}],\"description\":\"published\"}";
 
-        // Serves each path's bytes from 127.0.0.1:8765, where the test App.config points the settings.
-        static HttpListener Serve(Dictionary<string, byte[]> files)
+        // Serves each path's bytes from 127.0.0.1:8765, where the test App.config points the settings,
+        // and lists the paths asked for in requests.
+        static HttpListener Serve(Dictionary<string, byte[]> files, List<string> requests = null)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:8765/");
@@ -30,6 +31,7 @@ namespace EltaNia.Tests
                     try { context = listener.GetContext(); }
                     catch (Exception) { return; }
                     byte[] body;
+                    requests?.Add(context.Request.Url.AbsolutePath);
                     if (files.TryGetValue(context.Request.Url.AbsolutePath, out body))
                         context.Response.OutputStream.Write(body, 0, body.Length);
                     else
@@ -69,6 +71,24 @@ namespace EltaNia.Tests
                 Assert.Equal("2.0", version.Result[0].Version);
                 Assert.Equal(7, version.Result[0].Id);
             }
+        }
+
+        [Fact]
+        public void UpdateRunsOnlyWhenTheServedVersionIsHigherThanAKnownCurrentOne()
+        {
+            var requests = new List<string>();
+            var files = new Dictionary<string, byte[]> { { "/version.php", Encoding.UTF8.GetBytes(Published.Replace("2.0", "1.9")) } };
+            var updater = new Updater();
+            using (Serve(files, requests))
+            {
+                Updater.currentVersionNo = new System.Version(1, 10);
+                updater.runUpdate();
+                // No version.json stands beside the test host, so the current version is unknown.
+                updater.readCurrentVersion();
+                files["/version.php"] = Encoding.UTF8.GetBytes(Published);
+                updater.runUpdate();
+            }
+            Assert.Equal(new[] { "/version.php", "/version.php" }, requests);
         }
 
         [Fact]
