@@ -233,8 +233,9 @@ namespace EltaNia
                         File.Delete(Path.Combine(fileDirectory, fileInfo.Name));
                         File.Move(fileInfo.FullName, Path.Combine(fileDirectory, fileInfo.Name));
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        Console.WriteLine("error" + e.Message);
                     }
                 }
                 else
@@ -243,12 +244,15 @@ namespace EltaNia
                     {
                         File.Move(fileInfo.FullName, Path.Combine(fileDirectory, fileInfo.Name));
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        Console.WriteLine("error" + e.Message);
                     }
                 }
             }
-            Directory.Delete(tempDirectory);
+            foreach (var d in Directory.GetDirectories(tempDirectory))
+                replaceFiles(Directory.CreateDirectory(Path.Combine(fileDirectory, Path.GetFileName(d))).FullName, d);
+            Directory.Delete(tempDirectory, true);
 
         }
         private void updateTimer_Tick(object sender, EventArgs e)

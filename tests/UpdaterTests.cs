@@ -96,14 +96,17 @@ namespace EltaNia.Tests
         {
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(folder, "temp"));
+            Directory.CreateDirectory(Path.Combine(folder, "plugins"));
             File.WriteAllText(Path.Combine(folder, "version.json"), "old");
             File.WriteAllText(Path.Combine(folder, "temp", "stale.txt"), "left by an earlier run");
-            var package = Zip(new Dictionary<string, string> { { "version.json", "new" }, { "notes.txt", "added" } });
+            var package = Zip(new Dictionary<string, string> { { "version.json", "new" }, { "notes.txt", "added" }, { "data/readme.txt", "in a folder" }, { "plugins", "cannot replace a folder" } });
             using (Serve(new Dictionary<string, byte[]> { { "/Bradatro.zip", package } }))
                 Updater.downloadFile(ConfigurationManager.AppSettings["UpdateFile"], folder, "\\TestFile.zip");
 
             Assert.Equal("new", File.ReadAllText(Path.Combine(folder, "version.json")));
             Assert.Equal("added", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+            Assert.Equal("in a folder", File.ReadAllText(Path.Combine(folder, "data", "readme.txt")));
+            Assert.True(Directory.Exists(Path.Combine(folder, "plugins")));
             Assert.False(File.Exists(Path.Combine(folder, "stale.txt")));
             Assert.False(File.Exists(Path.Combine(folder, "TestFile.zip")));
             Assert.False(Directory.Exists(Path.Combine(folder, "temp")));
