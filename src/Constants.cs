@@ -23,6 +23,7 @@ namespace EltaNia
                     return true;
             }
             catch { }
+            finally { p.Dispose(); }
             return result;
         }
         public static void SetStartup()
@@ -30,6 +31,7 @@ namespace EltaNia
           Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             string fileDirectory = AppDomain.CurrentDomain.BaseDirectory;
             rk.SetValue("Bradatro", fileDirectory + "Bradatro.exe");
+            rk.Close();
         }
         public static void SetWorkingDirectory()
         {

@@ -162,9 +162,10 @@ namespace EltaNia
                     Console.WriteLine(_process[i].Id);
                 }
                 Console.WriteLine("PROCESS LENGHT" + _process.Length);
-                if (_process.Length != 0)
+                for (int i = 0; i < _process.Length; i++)
                 {
-                    _process[0].Kill();
+                    _process[i].Kill();
+                    _process[i].WaitForExit();
                 }
             }
             catch (Exception ex)
