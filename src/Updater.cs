@@ -180,7 +180,6 @@ namespace EltaNia
             try
             {
 
-                var webClient = new WebClient();
             var wc = new WebClient();
 
                 // download the file using the webClient
