@@ -262,7 +262,7 @@ namespace EltaNia
                 readCurrentVersion();
                 runUpdate();
              }
-            catch (Exception dlg)
+            catch (Exception)
             {
 
             }
