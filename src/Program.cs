@@ -15,8 +15,8 @@ namespace EltaNia
             // Set Working Directory
             Constants.SetWorkingDirectory();
             Constants.SetStartup();
-            var updaterProccess = Process.GetProcessesByName("EltaNia");
-            if (updaterProccess.Length > 1)
+            var updaterProcesses = Process.GetProcessesByName("EltaNia");
+            if (updaterProcesses.Length > 1)
             {
                 Environment.Exit(0);
                 return;
